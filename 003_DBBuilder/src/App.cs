@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace DBBuilder
+{
+    public partial class App : Application
+    {
+    }
+}
