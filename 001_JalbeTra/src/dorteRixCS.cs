@@ -49,7 +49,13 @@ namespace JalbeTra
         ReplaceRows,
         MergeRows,
         InsertRows,
-        UpdateRows
+        UpdateRows,
+        AppendPreserveVersionField
+    }
+
+    public enum CopyModes
+    {
+        AllowReadOnlyFiles
     }
 
     public enum DatabaseType 
