@@ -30,8 +30,8 @@ namespace DBBuilder
         #region Ctor
 
         /// <summary>
-        /// The list starts empty. LoadFromFile only appends to it and never clears it, so loading a
-        /// second file keeps the groups from the first.
+        /// The list starts empty. LoadFromFile clears it, so loading a second file keeps only its own
+        /// groups.
         /// </summary>
         public PrinotecCopyDbToolsMgr()
         {
@@ -76,6 +76,7 @@ namespace DBBuilder
             // lancer l'evenement
             this.OnTaskProgress(se);
             var rootEl = XElement.Load(filePath);
+            this.TaskGroups.Clear();
             if (rootEl.Name == "Tasks")
             {
                 this.Description = (String) rootEl.Attribute("Description");

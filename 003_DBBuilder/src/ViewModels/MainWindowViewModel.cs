@@ -313,6 +313,7 @@ namespace DBBuilder.ViewModels
     {
       
       Errors.Clear();
+      DataRows.Clear();
 
       _summary.Clear();
 
