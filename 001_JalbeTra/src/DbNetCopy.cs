@@ -85,19 +85,21 @@ namespace JalbeTra
             DbCommand insert = this.TargetConnection.Command;
             try
             {
-                string selected = columns == null ? "*" : String.Join(", ", columns.Cast<object>().Select(c => Bracket(c.ToString())));
-                DbDataReader reader = this.SourceConnection.ExecuteReader("SELECT " + selected + " FROM " + Bracket(sourceTable));
+                string selected = columns == null ? "*" : String.Join(", ", columns.Cast<object>().Select(c => DbNetData.Bracket(c.ToString())));
+                DbDataReader reader = this.SourceConnection.ExecuteReader("SELECT " + selected + " FROM " + DbNetData.Bracket(sourceTable));
 
                 var names = new string[reader.FieldCount];
+                var values = new string[reader.FieldCount];
                 for (int i = 0; i < reader.FieldCount; i++)
                 {
-                    names[i] = Bracket(reader.GetName(i));
+                    names[i] = DbNetData.Bracket(reader.GetName(i));
+                    values[i] = "@p" + i;
                     DbParameter parameter = insert.CreateParameter();
-                    parameter.ParameterName = "@p" + i;
+                    parameter.ParameterName = values[i];
                     insert.Parameters.Add(parameter);
                 }
-                insert.CommandText = String.Format("INSERT INTO {0} ({1}) VALUES ({2})", Bracket(targetTable),
-                    String.Join(", ", names), String.Join(", ", names.Select((n, i) => "@p" + i)));
+                insert.CommandText = String.Format("INSERT INTO {0} ({1}) VALUES ({2})", DbNetData.Bracket(targetTable),
+                    String.Join(", ", names), String.Join(", ", values));
 
                 while (reader.Read())
                 {
@@ -145,10 +147,5 @@ namespace JalbeTra
         }
 
         #endregion
-
-        private static string Bracket(string name)
-        {
-            return "[" + name.Replace("]", "]]") + "]";
-        }
     }
 }

@@ -74,7 +74,7 @@ namespace JalbeTra
         {
             try
             {
-                return this.ExecuteReader("SELECT * FROM [" + tableName.Replace("]", "]]") + "] WHERE 1=0").GetSchemaTable();
+                return this.ExecuteReader("SELECT * FROM " + Bracket(tableName) + " WHERE 1=0").GetSchemaTable();
             }
             finally
             {
@@ -108,6 +108,14 @@ namespace JalbeTra
         {
             if (this.Reader != null && !this.Reader.IsClosed)
                 this.Reader.Close();
+        }
+
+        /// <summary>
+        /// Closing brackets are doubled so the name stays one bracketed identifier.
+        /// </summary>
+        internal static string Bracket(string name)
+        {
+            return "[" + name.Replace("]", "]]") + "]";
         }
 
         #endregion

@@ -39,6 +39,14 @@ namespace Microsoft.Web.Administration
                 _config.Save(ConfigFile);
             }
         }
+
+        /// <summary>
+        /// The first child element of that name whose attribute has that value; null when none has.
+        /// </summary>
+        internal static XElement Child(XElement parent, string name, string attribute, string value)
+        {
+            return parent.Elements(name).FirstOrDefault(e => (string)e.Attribute(attribute) == value);
+        }
     }
 
     public class SiteCollection
@@ -54,7 +62,7 @@ namespace Microsoft.Web.Administration
         {
             get
             {
-                XElement site = _element.Elements("site").FirstOrDefault(s => (string)s.Attribute("name") == name);
+                XElement site = ServerManager.Child(_element, "site", "name", name);
                 return site == null ? null : new Site(site);
             }
         }
@@ -88,7 +96,7 @@ namespace Microsoft.Web.Administration
         {
             get
             {
-                XElement app = _element.Elements("application").FirstOrDefault(a => (string)a.Attribute("path") == path);
+                XElement app = ServerManager.Child(_element, "application", "path", path);
                 return app == null ? null : new Application(app);
             }
         }
@@ -129,7 +137,7 @@ namespace Microsoft.Web.Administration
         {
             get
             {
-                XElement dir = _element.Elements("virtualDirectory").FirstOrDefault(d => (string)d.Attribute("path") == path);
+                XElement dir = ServerManager.Child(_element, "virtualDirectory", "path", path);
                 return dir == null ? null : new VirtualDirectory(dir);
             }
         }

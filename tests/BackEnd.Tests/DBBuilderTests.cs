@@ -48,7 +48,7 @@ namespace BackEnd.Tests
 
                 Assert.Equal(new[] { "Clients", "Commandes" }, dbCopy.SummaryDataTable().Select().Select(r => r["SourceTableName"]));
             }
-            Assert.Equal("Durand", TestDatabases.Scalar(model, "SELECT group_concat(Nom) FROM Clients WHERE Id = 1"));
+            Assert.Equal("Durand", TestDatabases.Scalar(model, "SELECT Nom FROM Clients WHERE Id = 1"));
             Assert.Equal(2L, TestDatabases.Scalar(model, "SELECT count(*) FROM Clients"));
             Assert.Equal(2L, TestDatabases.Scalar(model, "SELECT Client FROM Commandes WHERE Id = 10"));
             Assert.DoesNotContain(events, e => e.TaskResult == Progression.Result.Error);

@@ -8,14 +8,10 @@ namespace BackEnd.Tests
     /// </summary>
     internal static class TestDatabases
     {
-        public static string JetConnection(string path)
-        {
-            return "Provider=Microsoft.Jet.OLEDB.4.0;data source=" + path + ";Jet OLEDB:Database Password=<database-password>;";
-        }
-
         public static DbNetData Open(string path)
         {
-            return new DbNetData(JetConnection(path), DataProvider.OleDb);
+            return new DbNetData("Provider=Microsoft.Jet.OLEDB.4.0;data source=" + path + ";Jet OLEDB:Database Password=<database-password>;",
+                DataProvider.OleDb);
         }
 
         public static string Create(params string[] statements)
