@@ -7,8 +7,8 @@ namespace ConsoleApplication1
     {
         static void Main(string[] args)
         {
-            // Assume failure so any exception, swallowed below, or a usage error leaves exit code
-            // 1; only a committed change sets 0.
+            // Assume failure so any exception, whose message is printed below, or a usage error
+            // leaves exit code 1; only a committed change sets 0.
             Environment.ExitCode = 1;
 
             if (args.Length == 3)
@@ -59,8 +59,9 @@ namespace ConsoleApplication1
                 iisManager.CommitChanges();
                 Environment.ExitCode = 0;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Console.WriteLine(ex.Message);
             }
         }
     }

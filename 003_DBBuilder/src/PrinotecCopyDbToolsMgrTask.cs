@@ -134,6 +134,9 @@ namespace DBBuilder
                             {
                                 isSubTaskOk = false;
                                 subErrMsg = "La table " + tblName + " introuvable dans la BDD Destination !";
+                                // Nothing is counted or copied for this table.
+                                errs = true;
+                                break;
                             }
 
                             #region Counting source records for current tbl 
@@ -226,9 +229,11 @@ namespace DBBuilder
                                     dbnc.OnSourceRowRead -= rowReadHandler;
                                 }
 
-                                // Reports the source row count taken before the copy, not a count
-                                // returned by CopyTable.
-                                subErrMsg = String.Format("Effectué avec succès, {0} copié(s)", recsTotal);
+                                // On success, reports the source row count taken before the copy, not
+                                // a count returned by CopyTable; on failure, the rows CopyTable could not add.
+                                subErrMsg = isSubTaskOk
+                                    ? String.Format("Effectué avec succès, {0} copié(s)", recsTotal)
+                                    : String.Format("Échec, {0} enreg(s) non copié(s)", dbnc.SummaryDataTable().Select().Last()["Exceptions"]);
                             }
                             else
                             {

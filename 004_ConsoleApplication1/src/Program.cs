@@ -29,7 +29,7 @@ namespace ConsoleApplication1
                 NTAccount everyoneAccount = (NTAccount)everyone.Translate(typeof(NTAccount));
 
                 dSecurity.AddAccessRule(new FileSystemAccessRule(everyoneAccount, FileSystemRights.FullControl, 
-                                        InheritanceFlags.ObjectInherit, 
+                                        InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit, 
                                         PropagationFlags.None,
                                         AccessControlType.Allow));
                 DirectoryInfo dinfo = new DirectoryInfo(FolderPath);

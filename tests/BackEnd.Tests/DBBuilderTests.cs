@@ -57,14 +57,15 @@ namespace BackEnd.Tests
         }
 
         [Fact]
-        public void CopyTables_FailsOnATableTheTargetLacksAndPassesAnEmptyTable()
+        public void CopyTables_FailsOnTablesTheTargetLacksAndPassesAnEmptyTable()
         {
             string model = TestDatabases.Create("CREATE TABLE Clients (Id INTEGER)");
             string damaged = TestDatabases.Create(
                 "CREATE TABLE Clients (Id INTEGER)",
                 "CREATE TABLE Commandes (Id INTEGER)",
-                "INSERT INTO Commandes VALUES (10)");
-            var task = new PrinotecCopyDbToolsMgrTask(PrinotecCopyDbToolsMgrTask.TaskTypeEnum.CopyTables, "Commandes,Clients");
+                "INSERT INTO Commandes VALUES (10)",
+                "CREATE TABLE Factures (Id INTEGER)");
+            var task = new PrinotecCopyDbToolsMgrTask(PrinotecCopyDbToolsMgrTask.TaskTypeEnum.CopyTables, "Commandes,Factures,Clients");
             var done = new List<Progression>();
             task.TaskProgress += (o, e) => { if (e.TaskStage == Progression.Stage.Done) done.Add(e); };
 
@@ -74,8 +75,9 @@ namespace BackEnd.Tests
                 Assert.False(task.Execute(dbCopy));
             }
 
-            Assert.Equal(new[] { Progression.Result.Error, Progression.Result.Success }, done.Select(e => e.TaskResult));
-            Assert.Equal("Effectué avec succès, Pas d'enregs à copier", done[1].DoneMsg);
+            Assert.Equal(new[] { Progression.Result.Error, Progression.Result.Error, Progression.Result.Success }, done.Select(e => e.TaskResult));
+            Assert.Equal("La table Factures introuvable dans la BDD Destination !", done[1].DoneMsg);
+            Assert.Equal("Effectué avec succès, Pas d'enregs à copier", done[2].DoneMsg);
         }
 
         [Fact]

@@ -482,7 +482,7 @@ namespace DBBuilder.ViewModels
             File.Copy(_repairedDbfullPathInTmpFolder, BddToRepairFullPath, true);// copy repaired db over bddToRepair
 
           // save run summary in external file
-          using (var summaryLogFile = new StreamWriter(_repairedDbfullPathInTmpFolder.Replace(".mdb", ".log")))
+          using (var summaryLogFile = new StreamWriter(Path.ChangeExtension(_repairedDbfullPathInTmpFolder, ".log")))
           {
             summaryLogFile.WriteLine(_summary.ToString());
           }
