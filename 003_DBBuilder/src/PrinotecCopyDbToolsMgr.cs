@@ -81,10 +81,10 @@ namespace DBBuilder
             {
                 this.Description = (String) rootEl.Attribute("Description");
                 // parcourir les Task Element
-                rootEl.Elements().Where(e => e.Name == "Task").ToList().ForEach(e1 =>
+                rootEl.Elements().Where(e => e.Name == "Task").ToList().ForEach(taskEl =>
                 {
-                    var taskName = (String) e1.Attribute("Name");
-                    var grpId = (String) e1.Attribute("GroupId");
+                    var taskName = (String) taskEl.Attribute("Name");
+                    var grpId = (String) taskEl.Attribute("GroupId");
 
                     // A Task element without a non-blank Name or GroupId is skipped along with all
                     // its children.
@@ -94,9 +94,9 @@ namespace DBBuilder
                     var tg = new PrinotecCopyDbToolsMgrTaskGroup(grpId, taskName);
 
                     // parcours des tâches
-                    e1.Elements().Where(e2 => e2.Name == "ClearTables" || e2.Name == "CopyTables").ToList().ForEach(e3 =>
+                    taskEl.Elements().Where(e => e.Name == "ClearTables" || e.Name == "CopyTables").ToList().ForEach(taskChildEl =>
                     {
-                        var tblsList = (String) e3.Attribute("Tables");
+                        var tblsList = (String) taskChildEl.Attribute("Tables");
                         // A child with no non-blank Tables attribute adds no task.
                         if (String.IsNullOrWhiteSpace(tblsList))
                             return;
@@ -104,7 +104,7 @@ namespace DBBuilder
                         PrinotecCopyDbToolsMgrTask.TaskTypeEnum taskType;
                         // The local name is parsed against TaskTypeEnum. Enum.TryParse is
                         // case-sensitive here, matching the exact names filtered above.
-                        if (Enum.TryParse(e3.Name.LocalName, out taskType))
+                        if (Enum.TryParse(taskChildEl.Name.LocalName, out taskType))
                         {
                             if (taskType != PrinotecCopyDbToolsMgrTask.TaskTypeEnum.Unknown)
                             {

@@ -220,7 +220,7 @@ namespace DBBuilder
                                         ArrayList al = new ArrayList();
                                         // Contains uses object Equals on the ColumnName values, so
                                         // names must match exactly, case included.
-                                        al.AddRange((ICollection) sourceColumns.Where(c => destColumns.Contains(c)).ToList<object>());
+                                        al.AddRange(sourceColumns.Where(c => destColumns.Contains(c)).ToList<object>());
                                         isSubTaskOk = dbnc.CopyTable(tblName, tblName, al);
                                     }
                                 }

@@ -364,8 +364,7 @@ namespace DBBuilder.ViewModels
         return;
       }
       // backup dir
-      var s = (string.Format("{0:yyyy-MM-dd_HH-mm-ss-fff}", DateTime.Now));
-      var tmpFolder = Path.GetDirectoryName(BddToRepairFullPath) + "\\" + s + "\\";
+      var tmpFolder = Path.GetDirectoryName(BddToRepairFullPath) + "\\" + string.Format("{0:yyyy-MM-dd_HH-mm-ss-fff}", DateTime.Now) + "\\";
       var di = Directory.CreateDirectory(tmpFolder);
       if (!di.Exists)
       {
@@ -400,11 +399,11 @@ namespace DBBuilder.ViewModels
       string strOleDbCon2 = "Provider=Microsoft.Jet.OLEDB.4.0;data source=" + _repairedDbfullPathInTmpFolder +
                            ";Jet OLEDB:Database Password=" + pwd + ";";
 
-      var dbDst = new DbNetData(strOleDbCon1, DataProvider.OleDb);
-      var dbSrc = new DbNetData(strOleDbCon2, DataProvider.OleDb);
+      var dbSrc = new DbNetData(strOleDbCon1, DataProvider.OleDb);
+      var dbDst = new DbNetData(strOleDbCon2, DataProvider.OleDb);
 
 
-      using (var dbCopy = new DbNetCopy(dbDst, dbSrc))
+      using (var dbCopy = new DbNetCopy(dbSrc, dbDst))
       {
         dbCopy.CopyOption = CopyOptions.AppendPreserveVersionField;
         dbCopy.CopyMode = CopyModes.AllowReadOnlyFiles;
